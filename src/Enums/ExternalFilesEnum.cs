@@ -1,0 +1,12 @@
+namespace Installer.Enums
+{
+    public enum ExternalFilesEnum
+    {
+        Framework,
+        Redistributables,
+        Data,
+        AppInstallInfo,
+        InstallerInfo,
+        Description
+    }
+}

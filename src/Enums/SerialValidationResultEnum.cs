@@ -1,0 +1,10 @@
+namespace Installer.Enums
+{
+    public enum SerialValidationResultEnum
+    {
+        ResultUndefined,
+        SuccessfullyValidated,
+        ConnectionToServerFailed,
+        ConnectionToDBFailed
+    }
+}
