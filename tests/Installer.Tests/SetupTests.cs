@@ -8,7 +8,8 @@ namespace Installer.Tests
 {
     /// <summary>
     /// Runs the example Setup.exe as the setup program runs, with a fresh app data folder each time.
-    /// Every run passes /localurls, so analytics only ever reaches this machine.
+    /// Every run passes /localurls, so analytics only ever reaches this machine, where nothing
+    /// listens unless a test starts the stand-in.
     /// </summary>
     public class SetupTests
     {
@@ -63,6 +64,7 @@ namespace Installer.Tests
             Assert.Contains("IsSelfUpdated: False", output);
             Assert.Contains("IsLocalUrls: True", output);
             Assert.Contains("IsEmbeddedInstaller: True", output);
+            Assert.Contains("InstallerStarted sent: False", output);
             Assert.Equal("example-client-0001", File.ReadAllText(Path.Combine(AppDataPath, "id.dat")));
         }
 
