@@ -263,6 +263,7 @@ namespace Installer.Helpers
         /// Empty data yields an empty body with no md5. The signature is the MD5 of all values in
         /// enumeration order followed by _md5HashKey; keys are not hashed. For UID=u, CID=c the
         /// body holds UID=u, CID=c and md5, and the hash is taken over "u", "c" and the key joined.
+        /// Keys and values are URL-encoded in the body; the hash is taken over the values as they are.
         /// </summary>
         private static string BuildRequestData(Dictionary<string, string> data, bool isJson)
         {
@@ -280,7 +281,7 @@ namespace Installer.Helpers
             foreach (var dataPair in data)
             {
                 hashSource.Add(dataPair.Value);
-                resultArray.Add($"{dataPair.Key}={dataPair.Value}");
+                resultArray.Add($"{WebUtility.UrlEncode(dataPair.Key)}={WebUtility.UrlEncode(dataPair.Value)}");
             }
 
             hashSource.Add(_md5HashKey);

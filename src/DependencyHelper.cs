@@ -39,12 +39,14 @@ namespace Installer.Helpers
             // Runs with silent, no-restart switches. Exit code 3010 flags a required reboot. For
             // redistributables only 0, 1638 and 3010 count as success; any other code throws and
             // reaches InstallError. Exit codes of non-redistributables are never checked.
-            var installerProcess = Process.Start(Path, "/q /norestart");
-            installerProcess.WaitForExit();
-            IsRebootForced = installerProcess.ExitCode == 3010;
-            if (IsRedistributable && installerProcess.ExitCode != 0 &&
-                installerProcess.ExitCode != 1638 && installerProcess.ExitCode != 3010)
-                throw new Exception($"Unsuccess install of redistributable {Path}.");
+            using (var installerProcess = Process.Start(Path, "/q /norestart"))
+            {
+                installerProcess.WaitForExit();
+                IsRebootForced = installerProcess.ExitCode == 3010;
+                if (IsRedistributable && installerProcess.ExitCode != 0 &&
+                    installerProcess.ExitCode != 1638 && installerProcess.ExitCode != 3010)
+                    throw new Exception($"Unsuccess install of redistributable {Path}.");
+            }
         }
 
         private void OnInstallComplete(RunWorkerCompletedEventArgs args)

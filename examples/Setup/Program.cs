@@ -11,11 +11,13 @@ namespace Setup
 {
     /// <summary>
     /// An example setup program: does what a setup program does at its start and prints what the
-    /// helpers give. Arguments that are not switches are installed in order as redistributables.
+    /// helpers give. An /email=address argument is sent as the entered email; other arguments that
+    /// are not switches are installed in order as redistributables.
     /// </summary>
     public static class Program
     {
         private static readonly string[] Switches = { "/modify", "/repair", "/update", "/uninstall", "/selfupdated", "/localurls" };
+        private const string EmailArgument = "/email=";
 
         public static async Task Main(string[] args)
         {
@@ -43,6 +45,8 @@ namespace Setup
 
             Console.WriteLine($"InstallerStarted sent: {await AnalyticsHelper.SendEvent(AnalyticsEventsEnum.InstallerStarted)}");
             Console.WriteLine($"Hardware sent: {await AnalyticsHelper.SendEvent(AnalyticsEventsEnum.Hardware)}");
+            foreach (var email in args.Where(a => a.StartsWith(EmailArgument)))
+                Console.WriteLine($"EmailEntered sent: {await AnalyticsHelper.SendEmailEnteredEvent(email.Substring(EmailArgument.Length))}");
 
             Console.WriteLine("License:");
             Console.WriteLine(ResourceHelper.GetLicenseText());
@@ -51,7 +55,7 @@ namespace Setup
             foreach (var fileId in new[] { ExternalFilesEnum.Framework, ExternalFilesEnum.Redistributables, ExternalFilesEnum.Data })
                 Console.WriteLine($"{fileId} exported: {ResourceHelper.ExportEmbeddedResource(fileId, data.TempFolderPath)}");
 
-            foreach (var path in args.Where(a => !Switches.Contains(a)))
+            foreach (var path in args.Where(a => !Switches.Contains(a) && !a.StartsWith(EmailArgument)))
             {
                 var dependency = new DependencyHelper(path, true);
                 var finished = new ManualResetEventSlim();

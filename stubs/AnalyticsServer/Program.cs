@@ -62,7 +62,7 @@ namespace AnalyticsServer
         }
 
         /// <summary>
-        /// The client does not URL-encode, so each pair is split at its first '='. The body is
+        /// Each pair is split at its first '=' and its key and value are URL-decoded. The body is
         /// accepted when md5 is the MD5 of all the other values in order followed by the hash key.
         /// </summary>
         private static bool TryReadSignedForm(string body, List<KeyValuePair<string, string>> pairs)
@@ -72,7 +72,8 @@ namespace AnalyticsServer
                 var separator = pair.IndexOf('=');
                 if (separator < 0)
                     return false;
-                pairs.Add(new KeyValuePair<string, string>(pair.Substring(0, separator), pair.Substring(separator + 1)));
+                pairs.Add(new KeyValuePair<string, string>(WebUtility.UrlDecode(pair.Substring(0, separator)),
+                    WebUtility.UrlDecode(pair.Substring(separator + 1))));
             }
             var signature = pairs.LastOrDefault();
             if (signature.Key != "md5")

@@ -39,12 +39,12 @@ namespace Installer.Tests
             }
         }
 
-        private string RunSetupWithServer(out string serverOutput)
+        private string RunSetupWithServer(string arguments, out string serverOutput)
         {
             using (var server = Start("AnalyticsServer.exe", UrlHelper.LocalPort.ToString()))
             {
                 Assert.Contains("listening", server.StandardOutput.ReadLine());
-                var output = RunSetup("/localurls");
+                var output = RunSetup(arguments);
                 server.Kill();
                 serverOutput = server.StandardOutput.ReadToEnd();
                 server.WaitForExit();
@@ -71,12 +71,14 @@ namespace Installer.Tests
         [Fact]
         public void InstallerStartedReachesServerSigned()
         {
-            var output = RunSetupWithServer(out var serverOutput);
+            var output = RunSetupWithServer("/localurls /email=first.last+news@example.com", out var serverOutput);
 
             Assert.Contains("InstallerStarted sent: True", output);
             Assert.Contains("/statistics", serverOutput);
             Assert.Contains("accepted: UID=", serverOutput);
             Assert.Contains("&Action=Installer started&", serverOutput);
+            Assert.Contains("EmailEntered sent: True", output);
+            Assert.Contains("&Email=first.last+news@example.com&", serverOutput);
         }
 
         [Fact]
@@ -85,7 +87,7 @@ namespace Installer.Tests
             Directory.CreateDirectory(AppDataPath);
             new InstallSettings(AppDataPath) { AnalyticsDisabled = true }.Save();
 
-            var output = RunSetupWithServer(out var serverOutput);
+            var output = RunSetupWithServer("/localurls", out var serverOutput);
 
             Assert.Contains("AnalyticsDisabled: True", output);
             Assert.Contains("InstallerStarted sent: True", output);
