@@ -29,8 +29,8 @@ namespace Installer.Helpers
                 return true;
             Dictionary<string, string> data = GetAnalyticsData(analyticsEvent);
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            string additionalInfoFromServer = serializer.Serialize(additionalInfo);
-            data.Add("appData", additionalInfoFromServer);
+            string additionalInfoJson = serializer.Serialize(additionalInfo);
+            data.Add("appData", additionalInfoJson);
             return await SendEventToServer(analyticsEvent, data);
         }
 
