@@ -232,7 +232,7 @@ namespace Installer.Helpers
             var ram = HardwareHelper.GetRam();
             var videos = HardwareHelper.GetVideos();
             var currentResolution = HardwareHelper.GetCurrentResolution();
-            var allResolutions = HardwareHelper.GeAllResolutions();
+            var allResolutions = HardwareHelper.GetAllResolutions();
             var locale = System.Threading.Thread.CurrentThread.CurrentUICulture.Name;
 
             return new Dictionary<string, string>

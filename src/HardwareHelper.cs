@@ -33,7 +33,7 @@ namespace Installer.Helpers
             return GetResolution(Screen.PrimaryScreen);
         }
 
-        public static string GeAllResolutions()
+        public static string GetAllResolutions()
         {
             return SettingsHelper.Aggregate(Screen.AllScreens.Select(GetResolution), ", ");
         }
