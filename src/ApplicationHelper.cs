@@ -84,7 +84,7 @@ namespace Installer.Helpers
             var iconsPath = Path.Combine(programData, appFolderName, "Icons");
             if (!Directory.Exists(iconsPath))
                 Directory.CreateDirectory(iconsPath);
-            var logPath = Path.Combine(programData, $"{custom.ApplicationName}");
+            var logPath = Path.Combine(programData, custom.ApplicationName);
             var tempPath = Path.Combine(logPath, "Temp");
             if (!Directory.Exists(tempPath))
                 Directory.CreateDirectory(tempPath);

@@ -28,7 +28,7 @@ namespace Installer.Helpers
 
         static ResourceHelper()
         {
-            _resourceAssembly = System.Reflection.Assembly.GetEntryAssembly();
+            _resourceAssembly = Assembly.GetEntryAssembly();
             _resourceAssemblyName = _resourceAssembly.GetName().Name;
         }
 
